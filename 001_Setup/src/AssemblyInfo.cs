@@ -1,4 +1,7 @@
 using System;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+
+[assembly: BootstrapperApplication(typeof(Setup.Wix.Bootstrapper.PelvazoBootstrapperApplication))]
 
 public class AssemblyInfo
 {

@@ -19,6 +19,8 @@ namespace System.Runtime.CompilerServices
         )]
     internal sealed partial class RefSafetyRulesAttribute : Attribute
     {
+        public readonly int Version;
+
         public RefSafetyRulesAttribute(int version) { this.Version = version; }
     }
 }
