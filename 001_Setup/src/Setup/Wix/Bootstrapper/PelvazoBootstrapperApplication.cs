@@ -23,13 +23,7 @@ namespace Setup.Wix.Bootstrapper
         {
             if (!IsOperatingSystemVersionSupported())
             {
-                MessageBox.Show(
-                    SetupTranslations.Message_UnsupportedOperatingSystem,
-                    SetupTranslations.Label_UnsupportedOperatingSystem,
-                    MessageBoxButton.OK, MessageBoxImage.Error);
-                // The process exits here, so nothing after this check runs on an unsupported
-                // system.
-                Environment.Exit(-1);
+                RefuseUnsupportedOperatingSystem();
             }
 
             Engine.Log(LogLevel.Verbose, "Opening PelvazoBootstrapperApplication");
@@ -59,12 +53,30 @@ namespace Setup.Wix.Bootstrapper
             }
             else
             {
-                var mainWindow = CreateView(bootstrapper);
-                mainWindow.Show();
+                ShowView(bootstrapper);
             }
 
             // Blocks until the dispatcher is shut down, keeping the engine thread running.
             Dispatcher.Run();
+        }
+
+        // The message box and the window stand in methods of their own, so that Run itself uses no
+        // WPF type: a runtime without WPF (Mono) can still run the silent uninstall.
+        private static void RefuseUnsupportedOperatingSystem()
+        {
+            MessageBox.Show(
+                SetupTranslations.Message_UnsupportedOperatingSystem,
+                SetupTranslations.Label_UnsupportedOperatingSystem,
+                MessageBoxButton.OK, MessageBoxImage.Error);
+            // The process exits here, so nothing after this check runs on an unsupported
+            // system.
+            Environment.Exit(-1);
+        }
+
+        private void ShowView(BootstrapperHandler bootstrapper)
+        {
+            var mainWindow = CreateView(bootstrapper);
+            mainWindow.Show();
         }
 
         private static bool IsOperatingSystemVersionSupported()
