@@ -224,7 +224,7 @@ namespace Burn
 
             if (status < 0)
             {
-                Application.OnError(ErrorType.WindowsInstaller, packageId, status, Marshal.GetExceptionForHR(status).Message, 0, 0, new string[0], 0);
+                Application.OnError(ErrorType.WindowsInstaller, packageId, status, $"Package {packageId} failed with 0x{status:X8}.", 0, 0, new string[0], 0);
                 return status;
             }
 
