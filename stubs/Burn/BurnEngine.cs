@@ -178,7 +178,11 @@ namespace Burn
                     break;
                 }
 
-                restart = packageRestart == ApplyRestart.RestartRequired ? packageRestart : restart;
+                if (packageRestart == ApplyRestart.RestartRequired)
+                {
+                    restart = packageRestart;
+                }
+
                 var percentage = ++done * 100 / packages.Count;
                 Application.OnProgress(percentage, percentage);
             }
