@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Burn;
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Setup.Wix.Bootstrapper;
 
 /// <summary>
