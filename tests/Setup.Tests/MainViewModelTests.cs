@@ -101,6 +101,7 @@ public class MainViewModelTests
 
     [Theory]
     [InlineData(unchecked((int)0x80070652), "Another installation is already in progress. Complete that installation before proceeding with this install.")]
+    [InlineData(WixErrors.ERROR_DISK_FULL, "There is not enough disk space to complete the installation.")]
     [InlineData(unchecked((int)0x80070643), null)]
     public void AFailingPackageShowsTheErrorAndTheFailureText(int status, string message)
     {

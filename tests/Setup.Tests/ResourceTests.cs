@@ -20,10 +20,12 @@ public class ResourceTests
     [Fact]
     public void WixErrorsTranslateTheirCodesAndNoOther()
     {
-        Assert.Equal("There is not enough disk space to complete the installation.", WixErrors.GetErrorMessage(1605));
+        Assert.Equal("There is not enough disk space to complete the installation.", WixErrors.GetErrorMessage(WixErrors.ERROR_DISK_FULL));
         Assert.Equal(
             "Another installation is already in progress. Complete that installation before proceeding with this install.",
             WixErrors.GetErrorMessage(WixErrors.ERROR_INSTALL_ALREADY_RUNNING));
         Assert.Null(WixErrors.GetErrorMessage(1603));
+        // 1605 is an unknown product, not a full disk.
+        Assert.Null(WixErrors.GetErrorMessage(1605));
     }
 }

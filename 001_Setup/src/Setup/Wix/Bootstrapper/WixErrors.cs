@@ -9,10 +9,11 @@ namespace Setup.Wix.Bootstrapper
     public static class WixErrors
     {
         public const int ERROR_INSTALL_ALREADY_RUNNING = -2147023278;
+        public const int ERROR_DISK_FULL = -2147024784;
         public const int ERROR_SUCCESS_REBOOT_REQUIRED = 3010;
 
         private static readonly IDictionary<int, string> CustomErrorMessages = new Dictionary<int, string> {
-            { 1605, SetupTranslations.Message_InsufficientDiskSpace },
+            { ERROR_DISK_FULL, SetupTranslations.Message_InsufficientDiskSpace },
             { ERROR_INSTALL_ALREADY_RUNNING, SetupTranslations.Message_InstallAlreadyInProgress }
         };
 
