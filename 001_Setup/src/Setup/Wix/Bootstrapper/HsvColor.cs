@@ -23,11 +23,11 @@ namespace Setup.Wix.Bootstrapper
 
         /// <summary>
         /// Subtracts from Value directly, so Darken(6) on a value of 1.0 gives 0.94, not 6 percent
-        /// of the current value.
+        /// of the current value. Value stops at 0.
         /// </summary>
         public HsvColor Darken(int percentDarker)
         {
-            return new HsvColor(Hue, Saturation, Value - ((double)percentDarker / 100));
+            return new HsvColor(Hue, Saturation, Math.Max(0, Value - ((double)percentDarker / 100)));
         }
 
         public Color ToRgb()
