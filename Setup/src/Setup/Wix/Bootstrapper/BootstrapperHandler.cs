@@ -55,12 +55,12 @@ namespace Setup.Wix.Bootstrapper
             // instead of the raw hex.
             switch (e.Status)
             {
-                case unchecked((int)0x80070652):
+                case WixErrors.ERROR_INSTALL_ALREADY_RUNNING:
                     _result = ActionResult.Failure;
                     Failed?.Invoke(this, new ErrorEventArgs(ErrorType.ExePackage, e.PackageId, e.Status, WixErrors.GetErrorMessage(e.Status), 0, new string[] { }, 0));
                     break;
 
-                case int n when e.Status < 0:
+                case < 0:
                     _result = ActionResult.Failure;
                     Failed?.Invoke(this, new ErrorEventArgs(ErrorType.ExePackage, e.PackageId, e.Status, $"Error code {e.Status:X}", 0, new string[] { }, 0));
                     break;
@@ -185,7 +185,7 @@ namespace Setup.Wix.Bootstrapper
                 if (restartRequiredEventArgs.Restart)
                 {
                     e.Result = Result.Restart;
-                    _bootstrapper.Engine.Quit(3010);
+                    _bootstrapper.Engine.Quit(WixErrors.ERROR_SUCCESS_REBOOT_REQUIRED);
                 }
             }
             else if (e.Status >= 0)
