@@ -168,7 +168,7 @@ namespace Setup.Wix.Bootstrapper
             {
                 // The action is Uninstall only when the package was detected as present, so this
                 // reads as "already installed".
-                return _launchAction == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction.Uninstall;
+                return _launchAction == LaunchAction.Uninstall;
             }
         }
 
@@ -338,7 +338,7 @@ namespace Setup.Wix.Bootstrapper
         private void OnFailed(object sender, EventArgs e)
         {
             // This cast throws unless Failed is raised with ErrorEventArgs.
-            var args = (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ErrorEventArgs)e;
+            var args = (ErrorEventArgs)e;
 
             // A mapped code takes precedence over the engine's own message text.
             ErrorMessage = WixErrors.GetErrorMessage(args.ErrorCode) ?? args.ErrorMessage;
