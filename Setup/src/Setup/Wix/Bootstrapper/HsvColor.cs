@@ -91,16 +91,12 @@ namespace Setup.Wix.Bootstrapper
 
             // Example: pure red (255,0,0) darkened by 6 gives v 0.94, and 0.94 × 255 = 239.7
             // rounds to 240.
-            var intR = (byte)Math.Round(r * 255);
-            var intG = (byte)Math.Round(g * 255);
-            var intB = (byte)Math.Round(b * 255);
-
             return new Color
             {
                 A = 255,
-                R = intR,
-                G = intG,
-                B = intB
+                R = (byte)Math.Round(r * 255),
+                G = (byte)Math.Round(g * 255),
+                B = (byte)Math.Round(b * 255)
             };
         }
 
