@@ -5,7 +5,7 @@ public class AssemblyInfo
 {
     public const string Company = "Pelvazo Technology Pty Ltd";
     public const string Product = "Pelvazo Business Intelligence";
-    public const string Copyright = "Copyright Â© Pelvazo Technology Pty. Ltd. 2016";
+    public const string Copyright = "Copyright © Pelvazo Technology Pty. Ltd. 2016";
     public const string Trademark = "Pelvazo Business Intelligence";
     public const string Version = "2026.7.313";
     /// <summary>
