@@ -287,12 +287,12 @@ namespace Setup.Wix.Bootstrapper
         /// The name fills the {0} slot of the Installing or Uninstalling label; an Unknown action
         /// gives empty text.
         /// </summary>
-        private string ProgressMessage(string action)
+        private string ProgressMessage(string name)
         {
             switch (_launchAction)
             {
-                case LaunchAction.Uninstall: return string.Format(SetupTranslations.Label_Uninstalling, action);
-                case LaunchAction.Install: return string.Format(SetupTranslations.Label_Installing, action);
+                case LaunchAction.Uninstall: return string.Format(SetupTranslations.Label_Uninstalling, name);
+                case LaunchAction.Install: return string.Format(SetupTranslations.Label_Installing, name);
                 default: return string.Empty;
             }
         }
