@@ -12,7 +12,6 @@ internal class ThisAssembly
 {
     /// <summary>Access to Git-related constants.</summary>
     [SuppressMessage("Design", "CA1034:Nested types should not be visible", Justification = "Design-time aid")]
-    [SuppressMessage("Style", "RCS1157:Composite enum value contains undefined flag.", Justification = "Custom flags go beyond [Flags]")]
     public class Git
     {
         /// <summary>
